@@ -1,0 +1,10 @@
+public enum Difficulty
+{
+    Initial,
+
+    Easy,
+
+    Medium,
+
+    Hard
+}

@@ -1,0 +1,6 @@
+public interface IMessageHandler
+{
+    bool CanHandle(IMessage message);
+
+    void Handle(IMessage message);
+}
