@@ -23,7 +23,7 @@ public class RoundOverScreen : BaseUIScreen {
 	}
 
 	public override ScreenId? GetNextScreen() {
-		return m_playerPressedBack ? ScreenId.TitleScreen : ScreenId.HUD;
+		return m_playerPressedBack ? ScreenId.CharacterSelectScreen : ScreenId.HUD;
 	}
 
 	public override void Prepare() {

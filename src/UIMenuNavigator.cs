@@ -88,3 +88,77 @@ public class UIMenuNavigator {
 		}
 	}
 }
+
+/// <summary>
+/// One page of rows; a sub menu remembers the menu it was added under, which its back row and the
+/// back button open.
+/// </summary>
+public class UIMenu {
+	public List<BaseUIMenuItem> Items = new List<BaseUIMenuItem>();
+	public int SelectedItem;
+	public bool IsFocussed;
+	public float PaddingHeight;
+
+	private UIMenu m_parent;
+
+	public void AddCustomMenu(string name, System.Action action) {
+		Items.Add(new UICustomMenuItem(name, action));
+	}
+
+	public UIMenu AddSubMenu(UIMenuNavigator nav, string name) {
+		UIMenu menu = new UIMenu();
+		AddCustomSubMenu(nav, name, menu);
+		return menu;
+	}
+
+	public void AddCustomSubMenu(UIMenuNavigator nav, string name, UIMenu menu) {
+		menu.m_parent = this;
+		Items.Add(new UISubMenuItem(nav, name) { Menu = menu });
+	}
+
+	public void AddBackMenu(UIMenuNavigator nav) {
+		Items.Add(new UISubMenuItem(nav, "Back") { Menu = m_parent });
+	}
+
+	/// <summary>
+	/// Applies one player's input: while a row is edited, left and right toggle it and forward or
+	/// back finish it; otherwise up and down move the selection, wrapping, forward edits a row that
+	/// can take focus or pushes any other, and back opens the parent menu.
+	/// </summary>
+	public void Update(UIMenuUpdateArgs args, UIMenuNavigator nav, Player player) {
+		if (IsFocussed) {
+			int delta = player.MenuLeftRightChange();
+			if (delta != 0) {
+				Items[SelectedItem].Toggle(delta);
+				args.ItemsChanged.Add(SelectedItem);
+			}
+			if (player.PressedMenuForward() || player.PressedBack()) {
+				Items[SelectedItem].FinishEditing();
+				IsFocussed = false;
+				args.ItemsChanged.Add(SelectedItem);
+			}
+			return;
+		}
+
+		int move = player.MenuUpDownChange();
+		if (move != 0) {
+			args.ItemsChanged.Add(SelectedItem);
+			SelectedItem = (SelectedItem + move + Items.Count) % Items.Count;
+			args.ItemsChanged.Add(SelectedItem);
+		}
+
+		BaseUIMenuItem item = Items[SelectedItem];
+		if (player.PressedMenuForward()) {
+			if (item.CanFocus()) {
+				item.StartEditing();
+				IsFocussed = true;
+				args.ItemsChanged.Add(SelectedItem);
+			} else {
+				item.Push();
+				args.ItemsInteracted.Add(SelectedItem);
+			}
+		} else if (player.PressedBack() && m_parent != null) {
+			nav.ActiveMenu = m_parent;
+		}
+	}
+}
