@@ -74,3 +74,23 @@ public class RidingTests
         Assert.True(section.localPosition.x > x);
     }
 }
+
+public class TrackLaneInfoTests
+{
+    [Fact]
+    public void MovesStayInsideTheLanesAndOutOfTakenSlots()
+    {
+        var lanes = new TrackLaneInfo();
+        lanes.Clear();
+        TrackPosition first = lanes.SpawnPlayer(0), second = lanes.SpawnPlayer(1);
+        Assert.False(lanes.CanMoveLane(0, first, -1));
+        Assert.False(lanes.CanMoveLane(0, first, 1));
+        Assert.True(lanes.CanMoveLanePosition(0, first, -1));
+
+        TrackPosition target = lanes.StartMoving(1, second, 1, 0);
+        Assert.False(lanes.CanMoveLane(2, lanes.SpawnPlayer(3), -1));
+        lanes.FinishMoving(1, second);
+        Assert.True(lanes.CanMoveLane(0, first, 1));
+        Assert.Equal(new UnityEngine.Vector3(-0.5f, 0, -2f), lanes.GetPosition(1, target));
+    }
+}
