@@ -14,7 +14,6 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static void Log(object message) => Console.WriteLine(message);
         public static void LogFormat(string format, params object[] args) => Console.WriteLine(format, args);
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
     }

@@ -27,27 +27,21 @@ namespace UnityEngine
         internal virtual Vector2 HalfSize => Vector2.zero;
         internal Vector2 Center => (Vector2)transform.position + offset;
 
-        /// <summary>The separation of the other collider from this one, along the axis of least
-        /// overlap while they overlap.</summary>
+        /// <summary>The separation of the other collider from this one along the axis of least
+        /// overlap, negative while they overlap.</summary>
         public ColliderDistance2D Distance(Collider2D other)
         {
             Vector2 d = other.Center - Center;
-            float signX = d.x < 0 ? -1 : 1, signY = d.y < 0 ? -1 : 1;
             float overlapX = HalfSize.x + other.HalfSize.x - Math.Abs(d.x);
             float overlapY = HalfSize.y + other.HalfSize.y - Math.Abs(d.y);
-            var result = new ColliderDistance2D { isValid = true, isOverlapped = overlapX > 0 && overlapY > 0 };
-            if (result.isOverlapped)
+            float distance = -Math.Min(overlapX, overlapY);
+            return new ColliderDistance2D
             {
-                result.distance = -Math.Min(overlapX, overlapY);
-                result.normal = overlapX < overlapY ? new Vector2(signX, 0) : new Vector2(0, signY);
-            }
-            else
-            {
-                Vector2 gap = new Vector2(Math.Max(-overlapX, 0) * signX, Math.Max(-overlapY, 0) * signY);
-                result.distance = Mathf.Sqrt(gap.x * gap.x + gap.y * gap.y);
-                result.normal = gap * (1 / result.distance);
-            }
-            return result;
+                isValid = true,
+                isOverlapped = distance < 0,
+                distance = distance,
+                normal = overlapX < overlapY ? new Vector2(d.x < 0 ? -1 : 1, 0) : new Vector2(0, d.y < 0 ? -1 : 1),
+            };
         }
     }
 
