@@ -21,6 +21,16 @@ namespace UnityEngine
         public void Play() => isPlaying = true;
         public void Stop() => isPlaying = false;
         public void PlayOneShot(AudioClip clip) { }
+
+        /// <summary>Unless it loops, plays from time to the clip's length, then stops with time at 0.</summary>
+        private void Update()
+        {
+            if (isPlaying && !loop && (time += Time.deltaTime) >= clip.length)
+            {
+                isPlaying = false;
+                time = 0;
+            }
+        }
     }
 }
 
