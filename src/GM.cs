@@ -8,6 +8,11 @@ public static class GM
     public static void Register(BaseManager manager)
     {
         // Only one manager per concrete type; registering a second of the same type throws.
+        // OnEnable registers again after a disable, which keeps the same manager.
+        if (s_managers.TryGetValue(manager.GetType(), out BaseManager registered) && registered == manager)
+        {
+            return;
+        }
         s_managers.Add(manager.GetType(), manager);
     }
 

@@ -48,6 +48,12 @@ public class GameOption
             return;
         }
 
+        // Outside editing, the value this toggle starts from is the previous one.
+        if (m_previousSelection < 0)
+        {
+            m_previousSelection = SelectedValueIndex;
+        }
+
         // Wraps both ways: with 21 values, index 0 and delta -1 gives 20. Values must be non-empty
         // and |delta| at most Count.
         SelectedValueIndex = (SelectedValueIndex + delta + Values.Count) % Values.Count;

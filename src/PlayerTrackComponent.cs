@@ -42,6 +42,7 @@ public class PlayerTrackComponent : MonoBehaviour
 
         m_progressionIndex = 0;
         m_progressionSections = 0;
+        m_targetTrackspeed = TrackProgression[0].Speed;
 
         foreach (var section in m_activeSections)
         {

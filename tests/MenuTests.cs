@@ -54,6 +54,10 @@ public class MenuTests
 
         Step(nav, back: true);
         Assert.False(audio.IsFocussed);
+        // Toggled after editing has finished, the option still applies the new value.
+        GM.Get<OptionsManager>().Audio.Options[0].Toggle(-1);
+        GM.Get<OptionsManager>().MusicMixer.GetFloat("UserVolume", out volume);
+        Assert.Equal(20 * System.Math.Log10(0.9), volume, 3);
         Assert.Same(audio, nav.ActiveMenu);
         Step(nav, back: true);
         Assert.Same(options, nav.ActiveMenu);

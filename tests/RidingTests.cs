@@ -59,7 +59,11 @@ public class RidingTests
     public void PauseStopsTheTrackUntilPressedAgain()
     {
         Game.ToRound(bots: false);
-        Transform section = GameObject.FindObjectsOfType<ColliderOptionsComponent>().First().transform.parent;
+        // A run whose first stage outlasts the first fill eases from 8 to that stage's speed of 6.
+        SteakTrackManager track = GM.Get<SteakTrackManager>();
+        track.TrackProgression[0].Count = 20;
+        track.Restart();
+        Transform section = GameObject.FindObjectsOfType<ColliderOptionsComponent>().Select(o => o.transform.parent).OrderBy(t => t.localPosition.x).First();
         Game.Press(Game.Keyboard.pKey);
         Assert.Equal(0f, Time.timeScale);
         Assert.Equal(new[] { "Paused" }, Game.Texts("Paused"));
@@ -70,8 +74,10 @@ public class RidingTests
         Game.Press(Game.Keyboard.pKey);
         Assert.Equal(1f, Time.timeScale);
         Assert.Empty(Game.Texts("Paused"));
-        Game.Frames(1);
-        Assert.True(section.localPosition.x > x);
+        Game.Frames(60);
+        x = section.localPosition.x;
+        Game.Frames(30);
+        Assert.Equal(3f, section.localPosition.x - x, 3);
     }
 }
 
