@@ -11,12 +11,8 @@ public class SteakCharacterControllerComponent : MonoBehaviour
     private static readonly int Anim_IsGrinding = Animator.StringToHash("Is_Grinding");
     private static readonly int Anim_HasCrashed = Animator.StringToHash("Has_Crashed");
     private static readonly int Anim_PerformingTrick = Animator.StringToHash("Character_Trick");
-    /// <summary>
-    /// The heelflip and shove-it names are swapped between these two fields. Both are only ever
-    /// compared together, so the result is the same.
-    /// </summary>
-    private static readonly int Anim_PerformingHeelFlipTrick = Animator.StringToHash("character_shove_it");
-    private static readonly int Anim_PerformingShoveItTrick = Animator.StringToHash("character_heelflip");
+    private static readonly int Anim_PerformingShoveItTrick = Animator.StringToHash("character_shove_it");
+    private static readonly int Anim_PerformingHeelFlipTrick = Animator.StringToHash("character_heelflip");
     private static readonly int Anim_PerformingHardFlipTrick = Animator.StringToHash("character_hardflip");
     private static readonly int Anim_PerformingImpossibleTrick = Animator.StringToHash("character_impossible");
 
