@@ -68,7 +68,7 @@ public class SteakCharacterControllerComponent : MonoBehaviour
     private TrackPosition m_trackPosition;
     private TrackPosition? m_targetTrackPosition;
 
-    private System.Collections.Generic.List<int> m_last4tricks = new System.Collections.Generic.List<int>();
+    private System.Collections.Generic.List<int> m_recentTricks = new System.Collections.Generic.List<int>();
 
     public void Prepare(Player p, TrackLaneInfo laneInfo)
     {
@@ -379,13 +379,13 @@ public class SteakCharacterControllerComponent : MonoBehaviour
 
                 m_requestedTrick = true;
                 // A trick already in the recent history pays RepeatTrickPoints. The history holds
-                // at most 3 entries after trimming, despite its name.
-                m_repeatTrick = m_last4tricks.Contains(trick);
+                // at most 3 entries after trimming.
+                m_repeatTrick = m_recentTricks.Contains(trick);
 
-                m_last4tricks.Add(trick);
-                if (m_last4tricks.Count >= 4)
+                m_recentTricks.Add(trick);
+                if (m_recentTricks.Count >= 4)
                 {
-                    m_last4tricks.RemoveAt(0);
+                    m_recentTricks.RemoveAt(0);
                 }
             }
 
