@@ -102,7 +102,7 @@ public class SteakCharacterControllerComponent : MonoBehaviour
         var prefabs = GM.Get<GameplayLoopManager>().CharacterModels;
         // Selection wraps by modulo over the available prefabs. The placeholder model is destroyed
         // immediately so it is not left in the hierarchy.
-        var obj = Instantiate<GameObject>(prefabs[p.SelectedCharacter % prefabs.Length], CharacterModel.transform.parent);
+        Instantiate<GameObject>(prefabs[p.SelectedCharacter % prefabs.Length], CharacterModel.transform.parent);
         DestroyImmediate(CharacterModel);
 
         // A non-looping source plays one-shot effects, a looping source plays the grind sound; the
