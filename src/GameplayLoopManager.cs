@@ -181,7 +181,7 @@ public class GameplayLoopManager : BaseManager
         {
             // Requests 4 AI players; how many actually join depends on PlayerManager and the free
             // slots.
-            GM.Get<PlayerManager>().AddAIPlayers(4);
+            GM.Get<PlayerManager>().AddAIPlayers(PlayerManager.MaxPlayers);
         }
         CoreAnimator.SetBool("InGameplay", true);
         m_screenManager.TransitionTo(ScreenId.HUD);

@@ -33,7 +33,7 @@ public class HUDScreen : BaseUIScreen {
 
 		// Reserves one slot per possible player so scores can be indexed by player index even when
 		// some players are absent.
-		for (int i = 0; i < 4; ++i) {
+		for (int i = 0; i < PlayerManager.MaxPlayers; ++i) {
 			m_scores.Add(null);
 		}
 
