@@ -140,9 +140,9 @@ public class GameplayLoopManager : BaseManager
     private void BindGameplayOptions()
     {
         var OptionEnableAI =
-        GM.Get<OptionsManager>().Gameplay.AddOption("Bots", (a, b) =>
+        GM.Get<OptionsManager>().Gameplay.AddOption("Bots", (oldValue, newValue) =>
         {
-            m_enableAI = (bool)b;
+            m_enableAI = (bool)newValue;
             if (!m_enableAI)
             {
                 GM.Get<PlayerManager>().RemoveAllAIPlayers();
@@ -156,7 +156,7 @@ public class GameplayLoopManager : BaseManager
         OptionEnableAI.AddValue("Disabled", false);
 
         GM.Get<OptionsManager>().Gameplay.AddOption("Clear Highscores",
-        (a, b) =>
+        (oldValue, newValue) =>
         {
             GM.Get<HighscoreManager>().Clear();
         });
